@@ -17,10 +17,7 @@ namespace BrideLor.Mobile.Features.JobDetails
     private static readonly Color AccentColor = Color.FromHex("#44B6AE");
     private static readonly Color LightSeparatorColor = Color.FromHex("#F2F2F2");
 
-    public JobDetailsPage()
-    {
-      InitializeComponent();
-    }
+    private Map Map;
 
     /// <summary>
     /// Builds the view tree in code in place of XAML; every binding path is resolved against the
@@ -189,7 +186,7 @@ namespace BrideLor.Mobile.Features.JobDetails
 
       var serviceItems = new RepeaterView<ServiceItemModel>();
       serviceItems.SetBinding(RepeaterView<ServiceItemModel>.ItemsSourceProperty, "ServiceItems");
-      serviceItems.SetValue(RepeaterView<ServiceItemModel>.ItemTemplateProperty, new DataTemplate(new ServiceItemTemplate { root = this }.LoadDataTemplate));
+      serviceItems.SetValue(RepeaterView<ServiceItemModel>.ItemTemplateProperty, CreateLineItemTemplate());
       detailsLayout.Children.Add(serviceItems);
 
       var customFieldsSeparator = CreateSeparator(Color.Silver, new Thickness(0));
@@ -198,7 +195,7 @@ namespace BrideLor.Mobile.Features.JobDetails
 
       var customFields = new RepeaterView<CustomFieldModel>();
       customFields.SetBinding(RepeaterView<CustomFieldModel>.ItemsSourceProperty, "CustomFields");
-      customFields.SetValue(RepeaterView<CustomFieldModel>.ItemTemplateProperty, new DataTemplate(new CustomFieldTemplate { root = this }.LoadDataTemplate));
+      customFields.SetValue(RepeaterView<CustomFieldModel>.ItemTemplateProperty, CreateCustomFieldTemplate());
       detailsLayout.Children.Add(customFields);
 
       var notesSeparator = CreateSeparator(Color.Silver, new Thickness(0));
@@ -211,7 +208,7 @@ namespace BrideLor.Mobile.Features.JobDetails
 
       var notes = new RepeaterView<NoteModel>();
       notes.SetBinding(RepeaterView<NoteModel>.ItemsSourceProperty, "Notes");
-      notes.SetValue(RepeaterView<NoteModel>.ItemTemplateProperty, new DataTemplate(new NoteTemplate { root = this }.LoadDataTemplate));
+      notes.SetValue(RepeaterView<NoteModel>.ItemTemplateProperty, CreateNoteTemplate());
       detailsLayout.Children.Add(notes);
 
       var checklistSeparator = CreateSeparator(Color.Silver, new Thickness(0));
@@ -224,7 +221,7 @@ namespace BrideLor.Mobile.Features.JobDetails
 
       var checklist = new RepeaterView<ChecklistItem>();
       checklist.SetBinding(RepeaterView<ChecklistItem>.ItemsSourceProperty, "Checklist");
-      checklist.SetValue(RepeaterView<ChecklistItem>.ItemTemplateProperty, new DataTemplate(new ChecklistTemplate { root = this }.LoadDataTemplate));
+      checklist.SetValue(RepeaterView<ChecklistItem>.ItemTemplateProperty, CreateTextItemTemplate());
       detailsLayout.Children.Add(checklist);
 
       var signatureSeparator = CreateSeparator(Color.Silver, new Thickness(0));

@@ -22,6 +22,7 @@ namespace BrideLor.Mobile.Features.JobDetails
                 {
                     try
                     {
+                        Map.Pins.Clear();
                         Map.Pins.Add(new Pin
                         {
                             Type = PinType.Place,
