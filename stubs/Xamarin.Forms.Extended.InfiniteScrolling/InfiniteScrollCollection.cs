@@ -10,11 +10,13 @@ namespace Xamarin.Forms.Extended
     {
         public Func<Task<IEnumerable<T>>> OnLoadMore { get; set; }
 
+        public Func<bool> OnCanLoadMore { get; set; }
+
         public bool IsLoadingMore { get; private set; }
 
         public async Task LoadMoreAsync()
         {
-            if (IsLoadingMore || OnLoadMore == null)
+            if (IsLoadingMore || OnLoadMore == null || OnCanLoadMore?.Invoke() == false)
             {
                 return;
             }

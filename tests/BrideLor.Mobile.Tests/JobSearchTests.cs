@@ -25,11 +25,13 @@ namespace BrideLor.Mobile.Tests
 
             phone.Tap("Search");
             Assert.True(phone.WaitFor(() => phone.CurrentPage is JobSearchPage && phone.Rows() == 20));
-            foreach (var rows in new[] { 40, 46, 46 })
+            foreach (var rows in new[] { 40, 46 })
             {
                 phone.ScrollToEnd();
                 Assert.True(phone.WaitFor(() => phone.Rows() == rows));
             }
+            phone.ScrollToEnd();
+            Assert.False(phone.WaitFor(() => phone.Rows() != 46, 1000));
 
             phone.Tap("Gas safety check");
             Assert.True(phone.WaitFor(() => phone.CurrentPage is JobDetailsPage && phone.Screen().Contains("Park Flats")));

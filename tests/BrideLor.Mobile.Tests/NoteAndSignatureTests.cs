@@ -30,7 +30,7 @@ namespace BrideLor.Mobile.Tests
             UserDialogs.Answers.Enqueue("Parts ordered");
             phone.Tap("Insert Predefined Text");
             Assert.True(phone.Shows("<Parts ordered>"));
-            Assert.Equal(2, phone.Screen().Count(line => line.StartsWith("(image")));
+            Assert.True(phone.WaitFor(() => phone.Screen().Count(line => line.StartsWith("(image")) == 2));
             phone.Tap("Submit Note");
 
             Assert.True(phone.WaitFor(() => phone.CurrentPage is JobDetailsPage && phone.Screen().Contains("Parts ordered")));

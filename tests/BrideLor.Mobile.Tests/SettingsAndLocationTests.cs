@@ -16,9 +16,11 @@ namespace BrideLor.Mobile.Tests
             phone.Toggle("Show Job Map");
             phone.Toggle("Send Location in Background");
             CrossGeolocator.Current.SetPosition(51.1, -2.1);
-            CrossGeolocator.Current.SetPosition(51.2, -2.2);
+            Assert.True(phone.WaitFor(() => Sent("tom") == 1));
             CrossGeolocator.Current.SetPosition(51.2, -2.2);
             Assert.True(phone.WaitFor(() => Sent("tom") == 2));
+            CrossGeolocator.Current.SetPosition(51.2, -2.2);
+            Assert.False(phone.WaitFor(() => Sent("tom") > 2, 1000));
 
             phone = AppSession.StartPhone(newPhone: false);
             Assert.True(phone.WaitFor(() => Sent("tom") == 3));

@@ -75,6 +75,8 @@ namespace BrideLor.Mobile.Features.JobSearch
 
             Appointments = new InfiniteScrollCollection<AppointmentModel>
             {
+                // A page shorter than PageSize was the last one.
+                OnCanLoadMore = () => Appointments.Count % PageSize == 0,
                 OnLoadMore = async () =>
                 {
                     try
