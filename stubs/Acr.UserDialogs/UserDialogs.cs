@@ -26,8 +26,6 @@ namespace Acr.UserDialogs
 
         public string OkText { get; set; }
 
-        public string CancelText { get; set; }
-
         public bool IsCancellable { get; set; } = true;
 
         public InputType InputType { get; set; }

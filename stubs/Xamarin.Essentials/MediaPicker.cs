@@ -1,5 +1,5 @@
-// Stand-in for Xamarin.Essentials 1.8.1: the camera (writes a small one-colour PNG to CacheDirectory),
-// picked files, and permissions that the phone's user has all granted.
+// Stand-in for Xamarin.Essentials 1.8.1: the camera (writes a small one-colour PNG to CacheDirectory)
+// and permissions that the phone's user has all granted.
 using System;
 using System.IO;
 using System.Threading;
@@ -24,13 +24,12 @@ namespace Xamarin.Essentials
             while (File.Exists(path));
             File.WriteAllBytes(path, _photo);
             Console.WriteLine("[phone] camera " + path);
-            return Task.FromResult(new FileResult(path) { ContentType = "image/png" });
+            return Task.FromResult(new FileResult(path));
         }
     }
 
     public class MediaPickerOptions
     {
-        public string Title { get; set; }
     }
 
     public abstract class FileBase
@@ -38,16 +37,9 @@ namespace Xamarin.Essentials
         internal FileBase(string fullPath)
         {
             FullPath = fullPath;
-            FileName = Path.GetFileName(fullPath);
         }
 
         public string FullPath { get; }
-
-        public string FileName { get; }
-
-        public string ContentType { get; internal set; }
-
-        public Task<Stream> OpenReadAsync() => Task.FromResult<Stream>(File.OpenRead(FullPath));
     }
 
     public class FileResult : FileBase
@@ -61,9 +53,6 @@ namespace Xamarin.Essentials
     public static class Permissions
     {
         public static Task<PermissionStatus> CheckStatusAsync<TPermission>()
-            where TPermission : BasePermission, new() => Task.FromResult(PermissionStatus.Granted);
-
-        public static Task<PermissionStatus> RequestAsync<TPermission>()
             where TPermission : BasePermission, new() => Task.FromResult(PermissionStatus.Granted);
 
         public abstract class BasePermission
