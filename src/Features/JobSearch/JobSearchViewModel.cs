@@ -89,18 +89,7 @@ namespace BrideLor.Mobile.Features.JobSearch
                         // A null response or null Jobs list makes this null.
                         var appointments = 
                             (await _appointmentService.SearchAppointments(SearchText, Status, page, PageSize))?.Jobs?
-                            .Select(appointment => new AppointmentModel
-                                                   {
-                                                       Title = appointment.Title,
-                                                       CustomerName = appointment.Customer.Name,
-                                                       Location = appointment.Location,
-                                                       IsFinished = appointment.Status == "ReadyForBilling" || appointment.Status=="Done",
-                                                       IsInProgress = appointment.Status == "InProgress",
-                                                       IsCancelled = appointment.Status == "Cancelled",
-                                                       StartTimeEndTimeFormated = appointment.Schedule,
-                                                       JobId = appointment.Id,
-                                                       Status = appointment.Status
-                                                   });
+                            .Select(AppointmentModel.FromAppointment);
 
                         return appointments;
                     }
