@@ -228,7 +228,7 @@ namespace Phone
                 case Switch toggle:
                     return toggle.IsToggled ? "(on)" : "(off)";
                 case Picker picker:
-                    return $"<{picker.Items.ElementAtOrDefault(picker.SelectedIndex)} v>";
+                    return $"<{picker.Items.ElementAtOrDefault(picker.SelectedIndex)} v of {string.Join(", ", picker.Items)}>";
                 case DatePicker datePicker:
                     return $"<{datePicker.Date.ToString(datePicker.Format)}>";
                 case BoxView bar when bar.WidthRequest > 0:

@@ -7,7 +7,6 @@ using BrideLor.Mobile.Domain;
 using BrideLor.Mobile.Features.JobDetails;
 using BrideLor.Mobile.Features.JobSearch;
 using BrideLor.Mobile.Services.Abstracts;
-using Xamarin.Forms;
 using Xunit;
 
 namespace BrideLor.Mobile.Tests
@@ -19,9 +18,7 @@ namespace BrideLor.Mobile.Tests
         {
             var phone = AppSession.SignIn();
             phone.OpenMenu();
-            Assert.True(phone.Shows("<All v>"));
-            Assert.Equal(new[] { "All", "Scheduled", "In Progress", "Ready For Billing", "Missed", "Cancelled", "Waiting For Parts", "On Hold" },
-                Picker(phone).Items);
+            Assert.True(phone.Shows("<All v of All, Scheduled, In Progress, Ready For Billing, Missed, Cancelled, Waiting For Parts, On Hold>"));
 
             phone.Tap("Search");
             Assert.True(phone.WaitFor(() => phone.CurrentPage is JobSearchPage && phone.Rows() == 20));
@@ -42,7 +39,7 @@ namespace BrideLor.Mobile.Tests
         {
             var phone = AppSession.SignIn();
             phone.OpenMenu();
-            Assert.True(phone.Shows("<All v>"));
+            Assert.True(phone.WaitFor(() => phone.Screen().Any(line => line.StartsWith("<All v"))));
             phone.Type("Enter Search Term", "boiler");
             phone.Tap("Search");
             Assert.True(phone.WaitFor(() => phone.CurrentPage is JobSearchPage && phone.Rows() == 5));
@@ -63,11 +60,6 @@ namespace BrideLor.Mobile.Tests
             await Task.Delay(100);
             Assert.Equal(new[] { "Scheduled", "InProgress", "OnHold" }, viewModel.Statuses.Select(s => s.Key));
             Assert.Equal("Scheduled", viewModel.Status.Key);
-        }
-
-        private static Picker Picker(Phone.Phone phone)
-        {
-            return Phone.Phone.Main.Invoke(() => ((Layout)((ContentPage)phone.CurrentPage).Content).Descendants().OfType<Picker>().First());
         }
 
         public class FewStatuses : DispatchProxy
