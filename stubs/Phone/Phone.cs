@@ -56,7 +56,12 @@ namespace Phone
             return phone;
         }
 
-        public Page CurrentPage => Main.Invoke(() => Visible(App.MainPage.Navigation.ModalStack.LastOrDefault() ?? App.MainPage));
+        public Page CurrentPage => Main.Invoke(() => Visible(Top));
+
+        /// <summary>
+        /// The top modal page, or the main page when no modal is shown.
+        /// </summary>
+        private Page Top => App.MainPage.Navigation.ModalStack.LastOrDefault() ?? App.MainPage;
 
         public bool WaitFor(Func<bool> condition, int timeoutMilliseconds = 10000)
         {
@@ -79,7 +84,7 @@ namespace Phone
         {
             return Main.Invoke(() =>
             {
-                var page = Visible(App.MainPage.Navigation.ModalStack.LastOrDefault() ?? App.MainPage);
+                var page = CurrentPage;
                 return new[] { $"== {page.GetType().Name} \"{page.Title}\"" }
                     .Concat(page.ToolbarItems.Select(t => $"{{{t.Text}}}"))
                     .Concat(Elements(page).Select(Describe).Where(t => t != null))
@@ -174,7 +179,7 @@ namespace Phone
 
         public void Back()
         {
-            Main.Invoke(() => (App.MainPage.Navigation.ModalStack.LastOrDefault() ?? App.MainPage).SendBackButtonPressed());
+            Main.Invoke(() => Top.SendBackButtonPressed());
         }
 
         public void Draw(params Point[][] strokes)
@@ -296,7 +301,7 @@ namespace Phone
             App.ModalPopped += (sender, e) =>
             {
                 Hide(e.Modal);
-                Show(App.MainPage.Navigation.ModalStack.LastOrDefault() ?? App.MainPage);
+                Show(Top);
             };
         }
 
