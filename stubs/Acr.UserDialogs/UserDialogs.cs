@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace Acr.UserDialogs
@@ -15,7 +16,7 @@ namespace Acr.UserDialogs
 
         void Alert(string message, string title = null);
 
-        Task<string> ActionSheetAsync(string title, string cancel, string destructive, params string[] buttons);
+        Task<string> ActionSheetAsync(string title, string cancel, string destructive, CancellationToken? cancelToken = null, params string[] buttons);
 
         Task<PromptResult> PromptAsync(PromptConfig config);
     }
@@ -67,7 +68,7 @@ namespace Acr.UserDialogs
 
         public void Alert(string message, string title = null) => Show("alert: " + message);
 
-        public Task<string> ActionSheetAsync(string title, string cancel, string destructive, params string[] buttons)
+        public Task<string> ActionSheetAsync(string title, string cancel, string destructive, CancellationToken? cancelToken = null, params string[] buttons)
         {
             Show("action sheet: " + title, $"action sheet {title}: {string.Join(" | ", buttons ?? Array.Empty<string>())}");
             var answer = UserDialogs.Answers.TryDequeue(out var given) ? given : cancel;

@@ -13,7 +13,7 @@ public static class ApiServer
 {
     public static WebApplication Start(string url)
     {
-        var seed = JsonSerializer.Deserialize<Seed>(System.IO.File.ReadAllText(AppContext.BaseDirectory + "seed.json"), new JsonSerializerOptions { IncludeFields = true });
+        var seed = Held = JsonSerializer.Deserialize<Seed>(System.IO.File.ReadAllText(AppContext.BaseDirectory + "seed.json"), new JsonSerializerOptions { IncludeFields = true });
         var files = new ConcurrentDictionary<string, (byte[] Data, string Type)>();
         var tokens = new ConcurrentDictionary<string, User>();
         string Put(byte[] data, string type, string ext)
@@ -82,7 +82,7 @@ public static class ApiServer
             Print(string.Create(CultureInfo.InvariantCulture, $"location {u.Email} {i?.Latitude},{i?.Longitude}")));
         app.MapGet("workeravailability", (User u) => new
         {
-            Availabilities = Enumerable.Range(1, 7).Select(d => new { DayOfWeek = $"{(DayOfWeek)(d % 7)}", From = u.AlwaysAvailable ? "00:00:00" : "08:00:00", To = u.AlwaysAvailable ? "23:59:59" : "17:00:00", IsAvailable = u.AlwaysAvailable })
+            Availabilities = Enumerable.Range(0, 7).Select(d => new { DayOfWeek = $"{(DayOfWeek)d}", u.Availability.From, u.Availability.To, u.Availability.IsAvailable })
         });
         app.MapGet("jobs", (User u, DateTime? date) => seed.Jobs
             .Where(j => j.Workers.Contains(u.Id) && j.Start.Date == (date ?? DateTime.Today).Date).OrderBy(j => j.Start).Select(Appt));
@@ -164,6 +164,11 @@ public static class ApiServer
     }
 
     /// <summary>
+    /// What the stand-in holds, for its callers to change.
+    /// </summary>
+    public static Seed Held { get; private set; }
+
+    /// <summary>
     /// Every line the stand-in prints (locations, Rollbar items, Mixpanel events), for its callers to read.
     /// </summary>
     public static ConcurrentQueue<string> Printed { get; } = new();
@@ -215,12 +220,21 @@ public class User
 {
     public int Id;
     public string Password;
-    public bool AlwaysAvailable;
+    public Availability Availability;
     public JsonObject Profile;
 
     public string Email => (string)Profile["Email"];
 
     public static ValueTask<User> BindAsync(HttpContext c) => ValueTask.FromResult((User)c.Items["u"]);
+}
+
+/// <summary>
+/// One technician's working hours, the same on every day; a missing bound does not limit.
+/// </summary>
+public class Availability
+{
+    public TimeSpan? From, To;
+    public bool IsAvailable;
 }
 
 public class Status

@@ -1,5 +1,9 @@
+using System;
 using System.Linq;
+using System.Threading.Tasks;
 using BrideLor.ApiServer;
+using BrideLor.Mobile.Core.DI;
+using BrideLor.Mobile.Services.Abstracts;
 using Plugin.Geolocator;
 using Xunit;
 
@@ -39,12 +43,25 @@ namespace BrideLor.Mobile.Tests
         }
 
         [Fact]
-        public void NothingIsSentOutsideWorkingHours()
+        public async Task NothingIsSentOutsideWorkingHours()
         {
             var phone = AppSession.SignIn("ann@example.com", "secret2");
             phone.Tap("Settings");
             Assert.True(phone.Shows("(on)"));
             phone.Toggle("Send Location in Background");
+            var ann = ApiServer.ApiServer.Held.Users.Single(u => u.Email == "ann@example.com");
+            var now = DateTime.Now.TimeOfDay;
+            var hour = TimeSpan.FromHours(1);
+            foreach (var availability in new[]
+            {
+                new Availability { From = TimeSpan.Zero, To = TimeSpan.FromDays(1), IsAvailable = false },
+                new Availability { From = now + hour, To = TimeSpan.FromDays(1), IsAvailable = true },
+                new Availability { From = TimeSpan.Zero, To = now - hour, IsAvailable = true },
+            })
+            {
+                ann.Availability = availability;
+                Assert.False(await DependencyResolver.Resolve<ILocationService>().IsWithinWorkingHours());
+            }
             CrossGeolocator.Current.SetPosition(52.1, -1.1);
             Assert.False(phone.WaitFor(() => Sent("ann") > 0, 1000));
             phone.Toggle("Send Location in Background");

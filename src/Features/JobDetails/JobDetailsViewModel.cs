@@ -125,7 +125,7 @@ namespace BrideLor.Mobile.Features.JobDetails
         public ICommand ChangeStatus => new Command(async () =>
         {
             var statuses = _job.CustomStatuses;
-            var title = await _userDialogs.ActionSheetAsync("Change Status", "Cancel", null, statuses.Select(s => s.Title).ToArray());
+            var title = await _userDialogs.ActionSheetAsync("Change Status", "Cancel", null, buttons: statuses.Select(s => s.Title).ToArray());
             var status = statuses.FirstOrDefault(s => s.Title == title);
             if (status == null)
             {

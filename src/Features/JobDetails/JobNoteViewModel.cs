@@ -72,7 +72,7 @@ namespace BrideLor.Mobile.Features.JobDetails
 
         public ICommand AddPredefinedText => new Command(async () =>
         {
-            var text = await _userDialogs.ActionSheetAsync("Insert Predefined Text", "Cancel", null, _predefinedTexts.ToArray());
+            var text = await _userDialogs.ActionSheetAsync("Insert Predefined Text", "Cancel", null, buttons: _predefinedTexts.ToArray());
             if (_predefinedTexts.Contains(text))
             {
                 NewNoteText = string.IsNullOrEmpty(NewNoteText) ? text : NewNoteText + " " + text;
