@@ -4,6 +4,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Dynamic;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Reflection;
@@ -81,8 +82,8 @@ namespace BrideLor.Mobile.Core
                     platform = Device.RuntimePlatform,
                     mobileAppVersion = CrossLatestVersion.Current.InstalledVersionNumber,
                     group_TENANTID = user.TenantId,
-                    _group_USERID = user.TenantId,
-                    _group_EMAIL_DOMAIN = user.TenantId,
+                    _group_USERID = user.UserId,
+                    _group_EMAIL_DOMAIN = user.Email?.Split('@').Last(),
                     _group_NAME = user.CompanyName,
                     group_COMPANY_NAME = user.CompanyName,
                     _group_PERSISTENT_PROPERTIES = DeviceInfo.Model + " (" + DeviceInfo.Manufacturer + ") [" + DeviceInfo.VersionString + "]"
@@ -125,8 +126,8 @@ namespace BrideLor.Mobile.Core
                     referralName = user.Source,
                     referralUrl = user.ReferrerUrl,
                     group_TENANTID = user.TenantId,
-                    _group_USERID = user.TenantId,
-                    _group_EMAIL_DOMAIN = user.TenantId,
+                    _group_USERID = user.UserId,
+                    _group_EMAIL_DOMAIN = user.Email?.Split('@').Last(),
                     _group_NAME = user.CompanyName,
                     group_COMPANY_NAME = user.CompanyName,
                     _group_PERSISTENT_PROPERTIES = DeviceInfo.Model + " (" + DeviceInfo.Manufacturer + ") [" + DeviceInfo.VersionString + "]"
@@ -168,8 +169,8 @@ namespace BrideLor.Mobile.Core
                     referralUrl = user.ReferrerUrl,
                     _group_PLATFORM = Device.RuntimePlatform,
                     group_TENANTID = user.TenantId,
-                    _group_USERID = user.TenantId,
-                    _group_EMAIL_DOMAIN = user.TenantId,
+                    _group_USERID = user.UserId,
+                    _group_EMAIL_DOMAIN = user.Email?.Split('@').Last(),
                     _group_NAME = user.CompanyName,
                     group_COMPANY_NAME = user.CompanyName,
                     _group_PERSISTENT_PROPERTIES = DeviceInfo.Model + " (" + DeviceInfo.Manufacturer + ") [" + DeviceInfo.VersionString + "]"

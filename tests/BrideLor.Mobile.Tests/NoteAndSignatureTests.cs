@@ -48,8 +48,10 @@ namespace BrideLor.Mobile.Tests
             Assert.False(phone.WaitFor(() => !(phone.CurrentPage is SignJobPage), 500));
 
             phone.Draw(new[] { new Point(10, 10), new Point(100, 10) }, new[] { new Point(10, 50), new Point(100, 80) });
+            var shownBefore = UserDialogs.Shown.Count;
             phone.Tap("Sign Job");
             Assert.True(phone.Shows("Signature"));
+            Assert.True(phone.WaitFor(() => UserDialogs.Shown.Skip(shownBefore).SkipWhile(s => s != "loading: Signing job").ElementAtOrDefault(1) == "loading hidden"));
             Assert.DoesNotContain("[Sign]", phone.Screen());
 
             var url = phone.Screen().Last(line => line.StartsWith("(image")).Split(' ')[1].TrimEnd(')');

@@ -128,7 +128,7 @@ namespace BrideLor.Mobile.Core.SystemServices
                 AppendUserDetails(ref dataList);
 
                 // Unlike the other levels, this waits up to ten seconds for delivery.
-                RollbarLocator.RollbarInstance.AsBlockingLogger(TimeSpan.FromSeconds(10)).Critical(exception);
+                RollbarLocator.RollbarInstance.AsBlockingLogger(TimeSpan.FromSeconds(10)).Critical(exception, dataList);
             }
             catch
             {

@@ -13,7 +13,11 @@ namespace BrideLor.Mobile.Features.JobDetails
         public JobDetailsPage()
         {
             InitializeComponent();
-            
+        }
+
+        protected override void OnAppearing()
+        {
+            // Subscribed on each appearing, as OnDisappearing unsubscribes.
             this.Subscribe<ShowPinOnMap>((m) => 
             {
                 // The message can arrive on any thread, and the map's pins and region may only be
@@ -44,6 +48,7 @@ namespace BrideLor.Mobile.Features.JobDetails
                     }
                 });
             });
+            base.OnAppearing();
         }
 
         protected override bool OnBackButtonPressed()

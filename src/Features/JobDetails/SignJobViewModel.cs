@@ -50,6 +50,7 @@ namespace BrideLor.Mobile.Features.JobDetails
             var response = await _appointmentService.SignJob(JobNumber, signatureStream);
             if (response)
             {
+                _userDialogs.HideLoading();
                 await NavigateToJobDetailsAsync();
             }
             else
