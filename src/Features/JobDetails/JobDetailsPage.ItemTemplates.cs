@@ -75,7 +75,7 @@ namespace BrideLor.Mobile.Features.JobDetails
                 container.Children.Add(new BoxView
                 {
                     HeightRequest = 1,
-                    BackgroundColor = Color.FromHex("#F2F2F2")
+                    BackgroundColor = LightSeparatorColor
                 });
 
                 return container;
@@ -112,7 +112,7 @@ namespace BrideLor.Mobile.Features.JobDetails
                 container.Children.Add(new BoxView
                 {
                     HeightRequest = 1,
-                    BackgroundColor = Color.FromHex("#F2F2F2")
+                    BackgroundColor = LightSeparatorColor
                 });
 
                 return container;

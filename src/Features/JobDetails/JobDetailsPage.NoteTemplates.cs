@@ -63,7 +63,7 @@ namespace BrideLor.Mobile.Features.JobDetails
                 var separator = new BoxView
                 {
                     HeightRequest = 1,
-                    BackgroundColor = Color.FromRgb(242, 242, 242)
+                    BackgroundColor = LightSeparatorColor
                 };
 
                 return new StackLayout
@@ -127,7 +127,7 @@ namespace BrideLor.Mobile.Features.JobDetails
                 var separator = new BoxView
                 {
                     HeightRequest = 1,
-                    BackgroundColor = Color.FromRgb(242, 242, 242)
+                    BackgroundColor = LightSeparatorColor
                 };
 
                 return new StackLayout
