@@ -37,9 +37,7 @@ namespace BrideLor.Mobile.Proxies
             string apiUrl = "workeravailability";
 
             // The result from GetAsync is returned as is, with no null check here.
-            var method = await this.GetAsync<AvailabilitiesInfo>(apiUrl, default(TimeSpan), null).ConfigureAwait(false);
-
-            return method;
+            return await this.GetAsync<AvailabilitiesInfo>(apiUrl, default(TimeSpan), null).ConfigureAwait(false);
         }
     }
 }

@@ -35,7 +35,7 @@ namespace BrideLor.Mobile.Features.JobDetails
                     }
                 }
                 // An empty pad yields null, not an empty array.
-                return await Task.Run(() => (byte[])null);
+                return null;
             };
             viewModel.HasSignature = () => SignatureView.Points.Any();
         }

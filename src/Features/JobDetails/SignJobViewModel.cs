@@ -43,7 +43,7 @@ namespace BrideLor.Mobile.Features.JobDetails
         {
             // An empty pad returns here, before tracking, loading or upload.
             if (!HasSignature()) return;
-            _analyticsService.Track("Signing job", null);
+            _analyticsService.Track("Signing job");
             _userDialogs.ShowLoading("Signing job");
             var signatureStream = await SignatureFromStream();
             // The PNG bytes are sent with JobNumber, and true leads back to job details.

@@ -61,7 +61,7 @@ namespace BrideLor.Mobile.Features.JobSearch
         public override async void OnAppearing()
         {
 
-            _analyticsService.Screen("Job Filters", null);
+            _analyticsService.Screen("Job Filters");
             // Statuses load only once; later appearances keep the list and the user's current
             // choice.
             if (!(Statuses?.Any() ?? false))

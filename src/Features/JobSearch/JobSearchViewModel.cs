@@ -87,11 +87,8 @@ namespace BrideLor.Mobile.Features.JobSearch
                         _analyticsService.Track("Scrolling Job Search", new { page, count = PageSize });
 
                         // A null response or null Jobs list makes this null.
-                        var appointments = 
-                            (await _appointmentService.SearchAppointments(SearchText, Status, page, PageSize))?.Jobs?
+                        return (await _appointmentService.SearchAppointments(SearchText, Status, page, PageSize))?.Jobs?
                             .Select(AppointmentModel.FromAppointment);
-
-                        return appointments;
                     }
                     catch (Exception exception)
                     {
