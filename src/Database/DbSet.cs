@@ -17,20 +17,20 @@ namespace BrideLor.Mobile.Database
 
         public async Task<int> DeleteAll()
         {
-            return await (await Table().ConfigureAwait(false)).DeleteAllAsync<T>().ConfigureAwait(false);
+            return await (await Connection().ConfigureAwait(false)).DeleteAllAsync<T>().ConfigureAwait(false);
         }
 
         public async Task<int> Add(T item)
         {
-            return await (await Table().ConfigureAwait(false)).InsertAsync(item).ConfigureAwait(false);
+            return await (await Connection().ConfigureAwait(false)).InsertAsync(item).ConfigureAwait(false);
         }
 
         public async Task<List<T>> GetAllAsync()
         {
-            return await (await Table().ConfigureAwait(false)).Table<T>().ToListAsync().ConfigureAwait(false);
+            return await (await Connection().ConfigureAwait(false)).Table<T>().ToListAsync().ConfigureAwait(false);
         }
 
-        private async Task<SQLiteAsyncConnection> Table()
+        private async Task<SQLiteAsyncConnection> Connection()
         {
             if (!_created)
             {

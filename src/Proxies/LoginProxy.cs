@@ -51,9 +51,9 @@ namespace BrideLor.Mobile.Proxies
             string apiUrl = "changepassword";
 
             // Only the new password is sent. No current password or user name goes with it.
-            var loginUser = new { Password = password };
+            var passwordChange = new { Password = password };
 
-            string jsonMessage = JsonConvert.SerializeObject(loginUser);
+            string jsonMessage = JsonConvert.SerializeObject(passwordChange);
 
             var stringContent = new StringContent(jsonMessage, Encoding.UTF8, "application/json");
             return await this.PostAsync(apiUrl, stringContent, default(TimeSpan), false).ConfigureAwait(false);

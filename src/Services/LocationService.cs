@@ -26,9 +26,9 @@ namespace BrideLor.Mobile.Services
             _locationProxy = locationProxy;
         }
 
-        public async Task<bool> SendCurrentLocationIfUpdated(double accuracy = 50d, bool disableWorkingHoursCheck = false, int timeoutInMillisecondsSeconds = 10000, Action<Position> resultingPositionAction = null)
+        public async Task<bool> SendCurrentLocationIfUpdated(double accuracy = 50d, bool disableWorkingHoursCheck = false, int timeoutInMilliseconds = 10000, Action<Position> resultingPositionAction = null)
         {
-            var position = await GetCurrentLocation(accuracy, timeoutInMillisecondsSeconds).ConfigureAwait(false);
+            var position = await GetCurrentLocation(accuracy, timeoutInMilliseconds).ConfigureAwait(false);
             resultingPositionAction?.Invoke(position);
             if (!disableWorkingHoursCheck && !await IsWithinWorkingHours().ConfigureAwait(false))
             {

@@ -45,9 +45,9 @@ namespace BrideLor.Mobile.Features.JobDetails
             if (!HasSignature()) return;
             _analyticsService.Track("Signing job");
             _userDialogs.ShowLoading("Signing job");
-            var signatureStream = await SignatureFromStream();
+            var signature = await SignatureFromStream();
             // The PNG bytes are sent with JobNumber, and true leads back to job details.
-            var response = await _appointmentService.SignJob(JobNumber, signatureStream);
+            var response = await _appointmentService.SignJob(JobNumber, signature);
             if (response)
             {
                 _userDialogs.HideLoading();

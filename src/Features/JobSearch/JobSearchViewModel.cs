@@ -28,7 +28,7 @@ namespace BrideLor.Mobile.Features.JobSearch
         private readonly IAppointmentService _appointmentService;
         private string _status = "";
         private string _searchText = "";
-            private InfiniteScrollCollection<AppointmentModel> _appointments;
+        private InfiniteScrollCollection<AppointmentModel> _appointments;
         private bool _isWorking;
         private bool _isLoadingOnScroll;
 

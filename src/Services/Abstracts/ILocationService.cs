@@ -10,7 +10,7 @@ namespace BrideLor.Mobile.Services.Abstracts
         /// Uses the same defaults as GetCurrentLocation: accuracy 50 and timeout 10000.
         /// resultingPositionAction is optional and may be null.
         /// </summary>
-        Task<bool> SendCurrentLocationIfUpdated(double accuracy = 50d, bool disableWorkingHoursCheck = false, int timeoutInMillisecondsSeconds = 10000, Action<Position> resultingPositionAction = null);
+        Task<bool> SendCurrentLocationIfUpdated(double accuracy = 50d, bool disableWorkingHoursCheck = false, int timeoutInMilliseconds = 10000, Action<Position> resultingPositionAction = null);
         Task<Position> GetCurrentLocation(double accuracy = 50d, int timeoutInMilliseconds = 10000);
         Task<bool> SendLocationIfUpdated(double latitude, double longitude);
         /// <summary>
