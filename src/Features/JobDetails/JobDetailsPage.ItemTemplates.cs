@@ -72,11 +72,7 @@ namespace BrideLor.Mobile.Features.JobDetails
 
                 // The one-unit BoxView is the thin grey divider, added last so it sits below each
                 // entry.
-                container.Children.Add(new BoxView
-                {
-                    HeightRequest = 1,
-                    BackgroundColor = LightSeparatorColor
-                });
+                container.Children.Add(CreateSeparator(LightSeparatorColor, new Thickness(0)));
 
                 return container;
             });
@@ -109,11 +105,7 @@ namespace BrideLor.Mobile.Features.JobDetails
                 value.SetBinding(Label.TextProperty, "Value");
                 container.Children.Add(value);
 
-                container.Children.Add(new BoxView
-                {
-                    HeightRequest = 1,
-                    BackgroundColor = LightSeparatorColor
-                });
+                container.Children.Add(CreateSeparator(LightSeparatorColor, new Thickness(0)));
 
                 return container;
             });

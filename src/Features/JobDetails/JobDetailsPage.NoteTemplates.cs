@@ -60,11 +60,7 @@ namespace BrideLor.Mobile.Features.JobDetails
 
                 // A 1-high BoxView acts as the row divider; its colour matches the one in
                 // CreateTextItemTemplate so both row types look alike.
-                var separator = new BoxView
-                {
-                    HeightRequest = 1,
-                    BackgroundColor = LightSeparatorColor
-                };
+                var separator = CreateSeparator(LightSeparatorColor, new Thickness(0));
 
                 return new StackLayout
                 {
@@ -124,11 +120,7 @@ namespace BrideLor.Mobile.Features.JobDetails
                     Children = { textLabel }
                 };
 
-                var separator = new BoxView
-                {
-                    HeightRequest = 1,
-                    BackgroundColor = LightSeparatorColor
-                };
+                var separator = CreateSeparator(LightSeparatorColor, new Thickness(0));
 
                 return new StackLayout
                 {
